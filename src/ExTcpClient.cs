@@ -179,7 +179,9 @@ namespace VelreNex
                         OnServerDisconnect(this, new ExNetEventArgs(this.TcpClientSession));
 					}
 				}
-				else
+				// 10004 (interrupted) is how Mono ends the pending receive when Disconnect closes
+				// the socket, as ObjectDisposedException is below.
+				else if ( 10004 != se.ErrorCode )
 				{
 					MessageBox.Show( se.Message );
 				}
@@ -222,6 +224,8 @@ namespace VelreNex
 				isConnected = true;
 
 				TcpClientSession = new ExSession( tempClientSocket );
+				// Kept for the reset notice: Mono has no RemoteEndPoint once a receive has failed.
+				TcpClientSession.Endpoint = tempClientSocket.RemoteEndPoint;
 
 				if( OnConnected != null )
 				{

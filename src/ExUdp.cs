@@ -62,9 +62,13 @@ namespace VelreNex
             }
             catch (Exception ex)
             {
-                // Re-arming is skipped on any error, including the one raised after UdpDispose
-                // closes the socket, so receiving stops for good.
-                MessageBox.Show("Udp recv err:" + ex.Message);
+                // Re-arming is skipped on any error, so receiving stops for good. The error that
+                // UdpDispose causes by closing the socket (disposed, or 10004 interrupted under
+                // Mono) is not reported.
+                if (!(ex is ObjectDisposedException) && !(ex is SocketException && ((SocketException)ex).ErrorCode == 10004))
+                {
+                    MessageBox.Show("Udp recv err:" + ex.Message);
+                }
             }
         }
 

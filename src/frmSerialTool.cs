@@ -307,7 +307,7 @@ namespace VelreNex
                 {
                     case "None": exSerialPort.Handshake = Handshake.None; break;
                     case "RTS": exSerialPort.Handshake = Handshake.RequestToSend; break;
-                    case "RTSXOnOff": exSerialPort.Handshake = Handshake.RequestToSendXOnXOff; break;
+                    case "RtsXOnOff": exSerialPort.Handshake = Handshake.RequestToSendXOnXOff; break;
                     case "XOnXOff": exSerialPort.Handshake = Handshake.XOnXOff; break;
                     default: exSerialPort.Handshake = Handshake.None; break;
                 }

@@ -432,6 +432,11 @@ namespace VelreNex
 			// numMaxSocket
 			// 
 			this.numMaxSocket.Location = new System.Drawing.Point(268, 48);
+			this.numMaxSocket.Maximum = new decimal(new int[] {
+            65535,
+            0,
+            0,
+            0});
 			this.numMaxSocket.Name = "numMaxSocket";
 			this.numMaxSocket.Size = new System.Drawing.Size(50, 21);
 			this.numMaxSocket.TabIndex = 20;
@@ -1148,7 +1153,7 @@ namespace VelreNex
 						// The "u" format ends in 'Z', which is replaced by ':' so milliseconds can
 						// be appended, e.g. "2000-01-01 12:00:00:123". The milliseconds are not
 						// zero-padded.
-						str = string.Format( "--=== 服务器断开连接 [{0}] ===--\n远程服务器:{1} 异常关闭。\n", ( DateTime.Now.ToString( "u" ).Replace( 'Z', ':' ) + System.DateTime.Now.Millisecond.ToString() ), e.Client.RemoteSocket.RemoteEndPoint.ToString() );
+						str = string.Format( "--=== 服务器断开连接 [{0}] ===--\n远程服务器:{1} 异常关闭。\n", ( DateTime.Now.ToString( "u" ).Replace( 'Z', ':' ) + System.DateTime.Now.Millisecond.ToString() ), e.Client.Endpoint.ToString() );
 					}
 					else
 					{
@@ -1264,7 +1269,7 @@ namespace VelreNex
 					string str;
 					if ( e.Client.TypeOfExit == ExSession.ExitType.ExceptionExit )
 					{
-						str = string.Format( "--=== 客户端断开连接 [{0}] ===--\n客户端 {1} 异常关闭。\n", ( DateTime.Now.ToString( "u" ).Replace( 'Z', ':' ) + System.DateTime.Now.Millisecond.ToString() ), e.Client.RemoteSocket.RemoteEndPoint.ToString() );
+						str = string.Format( "--=== 客户端断开连接 [{0}] ===--\n客户端 {1} 异常关闭。\n", ( DateTime.Now.ToString( "u" ).Replace( 'Z', ':' ) + System.DateTime.Now.Millisecond.ToString() ), e.Client.Endpoint.ToString() );
 					}
 					else
 					{
@@ -1272,9 +1277,9 @@ namespace VelreNex
 					}
 
 					// Items were added as EndPoint objects, so IndexOf relies on EndPoint equality
-					// with the closing session's RemoteEndPoint. Auto-send stops only when the
-					// first entry is removed.
-					int i = cboTarget.Items.IndexOf( e.Client.RemoteSocket.RemoteEndPoint );
+					// with the closing session's peer, kept in Endpoint (a reset socket has no
+					// RemoteEndPoint under Mono). Auto-send stops only when the first entry is removed.
+					int i = cboTarget.Items.IndexOf( e.Client.Endpoint );
 					if ( i >= 0 )
 					{
 						if ( i == 0 && isAutoSend )
@@ -1526,7 +1531,12 @@ namespace VelreNex
 		private void cboTarget_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Only "address:port" items update the port label. Fixed items such as "TCPSERVER"
-			// split into one part and are ignored.
+			// split into one part and are ignored. Mono also raises this event with no selection
+			// when the selected client is removed.
+			if ( cboTarget.SelectedItem == null )
+			{
+				return;
+			}
 			string[] s = cboTarget.SelectedItem.ToString().Split(':');
 			if ( s.Length == 2 )
 			{
