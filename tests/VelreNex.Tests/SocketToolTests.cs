@@ -303,5 +303,29 @@ namespace VelreNex.Tests
 				listener.Close();
 			});
 		}
+
+		[Fact]
+		public void LogsWhatTheSocketToolSendsAndReceives()
+		{
+			Ui.Run(() =>
+			{
+				string log = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "UDPClient_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+				System.IO.File.Delete(log);
+				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47133));
+				Open(ToolType.UDPClient, 47133);
+				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47132;
+				Ui.Click(tool, "btnSocketConnect");
+				Check("chkRecordLog", true);
+
+				Send("0102", true);
+				Assert.True(Ui.WaitFor(() => peer.Available > 0));
+				peer.Send(new byte[] { 0x0F }, 1, new IPEndPoint(IPAddress.Loopback, 47132));
+				WaitUntilShown("0F");
+				string text = System.IO.File.ReadAllText(log);
+				Assert.Contains("发送数据:01 02 ", text);
+				Assert.Contains("接收数据:0F ", text);
+				peer.Close();
+			});
+		}
 	}
 }

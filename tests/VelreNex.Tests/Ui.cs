@@ -100,6 +100,16 @@ namespace VelreNex.Tests
 				((Button)control).PerformClick();
 		}
 
+		/// <summary>A right-click on the box (its MouseDown handler), then the menu item chosen.</summary>
+		public static void RightClickMenu(Form owner, string mouseDown, Control box, string menu, string item)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			owner.GetType().GetMethod(mouseDown, flags).Invoke(owner, new object[] { box, new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
+			var strip = Get<ContextMenuStrip>(owner, menu);
+			typeof(ToolStrip).GetMethod("OnItemClicked", flags).Invoke(strip, new object[] { new ToolStripItemClickedEventArgs(Get<ToolStripItem>(owner, item)) });
+			strip.Close();
+		}
+
 		/// <summary>Pumps the message loop until the condition holds; false after the timeout.</summary>
 		public static bool WaitFor(Func<bool> condition, int timeoutMs = 5000)
 		{

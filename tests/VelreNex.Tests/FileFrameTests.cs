@@ -1,0 +1,47 @@
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+namespace VelreNex.Tests
+{
+	public class FileFrameTests
+	{
+		[Fact]
+		public void SendFileSendsTheFrameThatSaveFileWritesBack()
+		{
+			Ui.Run(() =>
+			{
+				string dir = Path.Combine(Path.GetTempPath(), "velrenex-frame");
+				Directory.CreateDirectory(dir);
+				string source = Path.Combine(dir, "data.bin");
+				byte[] content = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7)).ToArray();
+				File.WriteAllBytes(source, content);
+
+				var listener = new TcpListener(IPAddress.Loopback, 47150);
+				listener.Start();
+				var client = new ExTcpClient(new ExCoder(ExCoder.EncodingMothod.UTF8), dir);
+				client.Connect(IPAddress.Loopback, 47150);
+				Socket server = listener.AcceptSocket();
+				listener.Stop();
+				Assert.True(Ui.WaitFor(() => client.IsConnected));
+
+				client.SendFile(source);
+				int length = 5 + "data.bin".Length + content.Length;
+				var frame = new byte[length];
+				int got = 0;
+				while (got < length && Ui.WaitFor(() => server.Available > 0))
+					got += server.Receive(frame, got, length - got, SocketFlags.None);
+
+				Assert.Equal(new byte[] { (byte)'f', 8, 1, 17, 112 }, frame.Take(5));
+				Assert.Equal("data.bin", Encoding.UTF8.GetString(frame, 5, 8));
+				string copy = Path.Combine(dir, "copy.bin");
+				new ExCoder(ExCoder.EncodingMothod.UTF8).SaveFile(copy, frame);
+				Assert.Equal(content, File.ReadAllBytes(copy));
+				client.Disconnect();
+			});
+		}
+	}
+}
