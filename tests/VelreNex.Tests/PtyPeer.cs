@@ -52,9 +52,9 @@ namespace VelreNex.Tests
 		}
 
 		/// <summary>Everything that has come, once at least count bytes have (or the wait ran out).</summary>
-		public static string Read(int count)
+		public static string Read(int count, int timeoutMs = 5000)
 		{
-			Ui.WaitFor(() => { lock (got) return got.Count >= count; });
+			Ui.WaitFor(() => { lock (got) return got.Count >= count; }, timeoutMs);
 			lock (got)
 			{
 				string text = Encoding.ASCII.GetString(got.ToArray());

@@ -176,18 +176,24 @@ namespace VelreNex.Tests
 				Check("chkReturn", true);
 				PtyPeer.Write("early");
 				WaitUntilShown("early");
-				Assert.Equal("", PtyPeer.Read(1));
+				Assert.Equal("", PtyPeer.Read(1, 500));
 
 				PtyPeer.Write("\r\nCONNECT 115200\r\n");
 				WaitUntilShown("CONNECT 115200");
 				PtyPeer.Write("data");
 				Assert.Equal("data", PtyPeer.Read(4));
 
+				// "+++" drops DTR and RTS for 200 ms.
+				PtyPeer.Write("+++");
+				Assert.True(Ui.WaitFor(() => !Port.DtrEnable && !Port.RtsEnable));
+				Assert.True(Ui.WaitFor(() => Port.DtrEnable && Port.RtsEnable));
+				Assert.Equal("+++", PtyPeer.Read(3));
+
 				// CD and CTS follow DTR and RTS: with the lines down nothing is echoed.
 				Port.DtrEnable = false;
 				PtyPeer.Write("late");
 				WaitUntilShown("late");
-				Assert.Equal("", PtyPeer.Read(1));
+				Assert.Equal("", PtyPeer.Read(1, 500));
 			});
 		}
 
@@ -218,7 +224,7 @@ namespace VelreNex.Tests
 				PtyPeer.Write(" \r\n");
 				Assert.True(Ui.WaitFor(() => Ui.Get<GroupBox>(tool, "grpSerialReceive").Text.Contains("共3字节")));
 				Assert.Equal("", Received.Text);
-				Assert.Equal("", PtyPeer.Read(1));
+				Assert.Equal("", PtyPeer.Read(1, 500));
 			});
 		}
 

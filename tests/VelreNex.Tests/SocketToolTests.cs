@@ -200,6 +200,11 @@ namespace VelreNex.Tests
 				Assert.Contains(again.LocalEndPoint.ToString(), Received);
 				Assert.DoesNotContain(old.LocalEndPoint, Targets.Items.Cast<object>());
 				Assert.Contains(other.LocalEndPoint, Targets.Items.Cast<object>());
+
+			Targets.SelectedItem = Targets.Items.Cast<object>().First(item => item.Equals(other.LocalEndPoint));
+			Send("09", true);
+			Assert.Equal(new byte[] { 9 }, Net.Read(other, 1));
+			Assert.Equal(0, again.Available);
 			});
 		}
 
