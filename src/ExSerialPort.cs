@@ -22,6 +22,12 @@ namespace VelreNex
 		/// </summary>
 		private Thread thdReceive;
 
+		/// <summary>
+		/// ClosePort 取得两者: 端口不在读或写的中途关闭.
+		/// </summary>
+		private readonly object readLock = new object();
+		private readonly object writeLock = new object();
+
 		public ExSerialPort()
 		{
 			Timeout = 1000;
@@ -53,7 +59,11 @@ namespace VelreNex
 		{
 			try
 			{
-				Close();
+				lock ( readLock )
+				lock ( writeLock )
+				{
+					Close();
+				}
 			}
 			catch ( Exception e )
 			{
@@ -65,7 +75,14 @@ namespace VelreNex
 		{
 			try
 			{
-				Write( buffer, offset, count );
+				// A send still under way when the port closes (a continuous send, an echo) is dropped.
+				lock ( writeLock )
+				{
+					if ( IsOpen )
+					{
+						Write( buffer, offset, count );
+					}
+				}
 			}
 			catch ( Exception e )
 			{
@@ -82,16 +99,23 @@ namespace VelreNex
 				int iReceiveBytesLength;
 				try
 				{
-					iReceiveBytesLength = Read( bysReceiveBuffer, 0, bysReceiveBuffer.Length );
-				}
-				catch ( TimeoutException )
-				{
-					continue;
+					// The port is read only while it is open and holds bytes, under a lock that
+					// ClosePort takes: a read still waiting on a closed port would take what comes
+					// to the next file or socket that gets its descriptor.
+					lock ( readLock )
+					{
+						iReceiveBytesLength = IsOpen && BytesToRead > 0 ? Read( bysReceiveBuffer, 0, bysReceiveBuffer.Length ) : 0;
+					}
 				}
 				catch ( Exception )
 				{
-					// The port was closed under the read.
+					// The port failed under the read.
 					break;
+				}
+				if ( iReceiveBytesLength == 0 )
+				{
+					Thread.Sleep( 10 );
+					continue;
 				}
 				byte[] bysReceiveBytes = new byte[iReceiveBytesLength];
 				Buffer.BlockCopy( bysReceiveBuffer, 0, bysReceiveBytes, 0, iReceiveBytesLength );

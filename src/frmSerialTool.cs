@@ -232,10 +232,6 @@ namespace VelreNex
 
                 //延时DelayMs发送
                 System.Threading.Thread.Sleep((DelayMs < 1) ? 1 : DelayMs);
-
-                // This sets a control from the worker thread. It relies on cross-thread checks
-                // being turned off in the constructor.
-                grpSerialSend.Text = "发送区  " + "总计发送:(" + this.SentCount + ")次" + "  共" + this.SentDataCount + "字节";
             }
             //通过连续发送判断是否跳出循环，退出线程
             while (this.isAutoSend && !bgwSerialCommunication.CancellationPending);
@@ -578,6 +574,20 @@ namespace VelreNex
             { }
         }
 
+        /// <summary>
+        /// SerialFormReceived runs on ExSerialPort's receive thread. It redraws a caption through
+        /// the progress handler on the UI thread; once the tool has closed there is none to redraw.
+        /// </summary>
+        private void ReportCount(string tag)
+        {
+            try
+            {
+                this.Invoke(new System.ComponentModel.ProgressChangedEventHandler(bgwSerialCommunicationProgressChanged), new object[] { this, new System.ComponentModel.ProgressChangedEventArgs(0, tag) });
+            }
+            catch (InvalidOperationException)
+            { }
+        }
+
         public void SerialFormReceived(int receivedBytes, byte[] receivedBuffer)
         {
             string strData = "";
@@ -586,7 +596,7 @@ namespace VelreNex
             this.ReceivedDataCount += (long)receivedBytes;
             this.ReceivedCount++;
 
-            grpSerialReceive.Text = "接收区  " + "总计接收:(" + this.ReceivedCount + ")次" + "  共" + this.ReceivedDataCount + "字节";
+            ReportCount("txtReceiveCount");
 
             // The bytes are decoded with the system ANSI code page. This text is used for the
             // "+++" test even when hex display is on.
@@ -656,7 +666,7 @@ namespace VelreNex
                                 this.exSerialPort.WritePort(receivedBuffer, 0, receivedBytes);
                                 this.SentDataCount += (long)receivedBytes;
                                 this.SentCount++;
-                                grpSerialSend.Text = "发送区  " + "总计发送:(" + this.SentCount + ")次" + "  共" + this.SentDataCount + "字节";
+                                ReportCount("txtSentCount");
                             }
                         }
                     }
@@ -680,7 +690,7 @@ namespace VelreNex
                         this.exSerialPort.WritePort(receivedBuffer, 0, receivedBytes);
                         this.SentDataCount += (long)receivedBytes;
                         this.SentCount++;
-                        grpSerialSend.Text = "发送区  " + "总计发送:(" + this.SentCount + ")次" + "  共" + this.SentDataCount + "字节";
+                        ReportCount("txtSentCount");
                     }
                 }
             }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.IO;
 using System.IO.Ports;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
@@ -225,6 +228,48 @@ namespace VelreNex.Tests
 				Assert.True(Ui.WaitFor(() => Ui.Get<GroupBox>(tool, "grpSerialReceive").Text.Contains("共3字节")));
 				Assert.Equal("", Received.Text);
 				Assert.Equal("", PtyPeer.Read(1, 500));
+			});
+		}
+
+		[Fact]
+		public void ClosingTheToolWhileItSendsAndEchoesEndsTheSendingWithoutAnError()
+		{
+			Ui.Run(() =>
+			{
+				Open();
+				Check("chkReturn", true);
+				Check("chkSerialAuto", true);
+				Ui.Get<NumericUpDown>(tool, "numSerialDelay").Value = 10;
+				Send("5A", true);
+				PtyPeer.Write("ping");
+				PtyPeer.Read(8);
+				// The sender and the echo now wait for the UI thread, which closes the tool.
+				System.Threading.Thread.Sleep(50);
+				tool.DisposeTool();
+				PtyPeer.Clear();
+				Assert.Equal("", PtyPeer.Read(1, 300));
+			});
+		}
+
+		[Fact]
+		public void AClosedPortIsNotReadUnderItsDescriptorAnyMore()
+		{
+			Ui.Run(() =>
+			{
+				Open();
+				int fd = Ui.Get<int>(Port.BaseStream, "fd");
+				Ui.Click(tool, "btnOpenPort");
+
+				// The socket that gets the closed port's descriptor keeps what is sent to it.
+				var sockets = new List<UdpClient>();
+				do sockets.Add(new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)));
+				while ((int)sockets.Last().Client.Handle != fd && sockets.Count < 20);
+				var reused = sockets.Last();
+				Assert.Equal(fd, (int)reused.Client.Handle);
+				reused.Send(new byte[] { 1 }, 1, (IPEndPoint)reused.Client.LocalEndPoint);
+				Ui.WaitFor(() => false, 1200);
+				Assert.Equal(1, reused.Available);
+				sockets.ForEach(socket => socket.Close());
 			});
 		}
 
