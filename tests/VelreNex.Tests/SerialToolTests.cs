@@ -260,7 +260,8 @@ namespace VelreNex.Tests
 				int fd = Ui.Get<int>(Port.BaseStream, "fd");
 				Ui.Click(tool, "btnOpenPort");
 
-				// The socket that gets the closed port's descriptor keeps what is sent to it.
+				// The socket that gets the closed port's descriptor keeps what is sent to it, also
+				// once a read left on the port would have timed out (Timeout, 1000 ms).
 				var sockets = new List<UdpClient>();
 				do sockets.Add(new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)));
 				while ((int)sockets.Last().Client.Handle != fd && sockets.Count < 20);
