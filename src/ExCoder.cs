@@ -115,6 +115,7 @@ namespace VelreNex
         /// <returns></returns>
         public virtual byte[] GetFileBytes(string paFilePath)
         {
+            FileStream fs = null;
             try
             {
                 if (File.Exists(paFilePath))
@@ -123,7 +124,7 @@ namespace VelreNex
                     // The name uses the same encoding as the text, so the receiver must decode it
                     // with that encoding.
                     byte[] nameBytes = GetTextBytes(strFileName);
-                    FileStream fs = new FileStream(paFilePath, FileMode.Open);
+                    fs = new FileStream(paFilePath, FileMode.Open, FileAccess.Read);
                     // Layout: 5 header bytes, then the name bytes, then the file content.
                     byte[] fileBytes = new byte[fs.Length + 5 + nameBytes.Length];
                     fileBytes[0] = (byte)'f';
@@ -148,6 +149,7 @@ namespace VelreNex
             }
             catch (Exception ex)
             {
+                if (fs != null) fs.Close();
                 System.Windows.Forms.MessageBox.Show(ex.Message);
                 return null;
             }
@@ -159,18 +161,20 @@ namespace VelreNex
         /// <param name="bytes"></param>
         public void SaveFile(string paFileName, byte[] bytes)
         {
+            FileStream fs = null;
             try
             {
-                FileStream fs = new FileStream(paFileName, FileMode.Create);
+                fs = new FileStream(paFileName, FileMode.Create);
                 // Expects the buffer GetFileBytes builds: it skips the 5-byte header and the name,
-                // then writes the 24-bit length read from bytes 2 to 4. The file is created or
-                // truncated first.
-                fs.Write(bytes, 5 + bytes[1], bytes[4] + bytes[3] * 256 + bytes[2] * 65536);//保存文件内容,字节2,3,4指示的是文件大小
+                // then writes the rest, the content. The 24-bit size in bytes 2 to 4 is not used, as
+                // it wraps from 16 MiB up. The file is created or truncated first.
+                fs.Write(bytes, 5 + bytes[1], bytes.Length - 5 - bytes[1]);//保存文件内容
                 fs.Flush();
                 fs.Close();
             }
             catch (Exception ex)
             {
+                if (fs != null) fs.Close();
                 System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }

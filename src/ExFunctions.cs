@@ -46,7 +46,7 @@ namespace VelreNex
             {
                 // Accepts only 0-9 (48-57), a-f (97-102) and A-F (65-70). Any other character
                 // shows a message and yields an empty array.
-                if (((((byte)StrCheck[i]) < 48) || (((byte)StrCheck[i]) > 57)) && ((((byte)StrCheck[i]) < 97) || (((byte)StrCheck[i]) > 102)) && ((((byte)StrCheck[i]) < 65) || (((byte)StrCheck[i]) > 70)))
+                if (((StrCheck[i] < 48) || (StrCheck[i] > 57)) && ((StrCheck[i] < 97) || (StrCheck[i] > 102)) && ((StrCheck[i] < 65) || (StrCheck[i] > 70)))
                 {
                     MessageBox.Show("输入的十六进制数错!");
                     return new byte[0];

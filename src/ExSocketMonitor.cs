@@ -115,7 +115,7 @@ namespace VelreNex
 
         protected void OnNewPacketArrived(ExIpPacket packet)
         {
-            ippacketNum++;
+            System.Threading.Interlocked.Increment(ref ippacketNum);
             if (OnReceivePacket != null)
                 OnReceivePacket(this, packet);
         }
@@ -166,9 +166,10 @@ namespace VelreNex
                 }
                 catch (System.Exception ex)
                 {
-                    // Reset so that a later Start can retry.
+                    // Closed and reset so that a later Start can retry; the caller gets the error.
+                    if (m_Monitor != null) m_Monitor.Close();
                     m_Monitor = null;
-                    throw new SocketException();
+                    throw;
                 }
             }
         }

@@ -138,7 +138,7 @@ namespace VelreNex
 				int iReceiveBytesLength = sockReceiver.EndReceive( paReceiveIAR );
 				
 				// A zero-byte read means the server closed its side; no new receive is posted, so
-				// the loop stops here.
+				// the loop stops here, and the client disconnects after its handlers ran.
 				if ( iReceiveBytesLength == 0 ) //服务器已断开连接
 				{
 					TcpClientSession.TypeOfExit = ExSession.ExitType.NormalExit;
@@ -146,6 +146,7 @@ namespace VelreNex
 					{
                         OnServerDisconnect(this, new ExNetEventArgs(this.TcpClientSession));
 					}
+					Disconnect();
 				}
 				else
 				{
@@ -169,7 +170,7 @@ namespace VelreNex
 			catch ( SocketException se )
 			{
 				// 10054 is the Winsock code for a connection reset by the peer; it is reported as
-				// an abnormal server exit instead of a message box.
+				// an abnormal server exit instead of a message box, then the client disconnects.
 				if ( 10054 == se.ErrorCode )
 				{
 					TcpClientSession.TypeOfExit = ExSession.ExitType.ExceptionExit;
@@ -178,6 +179,7 @@ namespace VelreNex
 					{
                         OnServerDisconnect(this, new ExNetEventArgs(this.TcpClientSession));
 					}
+					Disconnect();
 				}
 				// 10004 (interrupted) is how Mono ends the pending receive when Disconnect closes
 				// the socket, as ObjectDisposedException is below.
@@ -238,6 +240,11 @@ namespace VelreNex
 			}
 			catch (	Exception e )
 			{
+				// A failed connect closes its socket, which Disconnect skips while the flag is false.
+				if ( !isConnected )
+				{
+					((Socket)paConnectedIAR.AsyncState).Close();
+				}
 				MessageBox.Show( e.Message );
 			}
 		}

@@ -62,11 +62,17 @@ namespace VelreNex
             }
             catch (Exception ex)
             {
-                // Re-arming is skipped on any error, so receiving stops for good. The error that
-                // UdpDispose causes by closing the socket (disposed, or 10004 interrupted under
-                // Mono) is not reported.
+                // The error that UdpDispose causes by closing the socket (disposed, or 10004
+                // interrupted under Mono) ends receiving and is not reported. Any other error, from a
+                // handler or a reset reported for an earlier send, is reported and receiving goes on.
                 if (!(ex is ObjectDisposedException) && !(ex is SocketException && ((SocketException)ex).ErrorCode == 10004))
                 {
+                    try
+                    {
+                        UdpClientSocket.BeginReceiveFrom(bysReceiveBuffer, 0, bysReceiveBuffer.Length, SocketFlags.None, ref RemoteEndpoint, new AsyncCallback(OnDataReceived), UdpClientSocket);
+                    }
+                    catch (ObjectDisposedException)
+                    { }
                     MessageBox.Show("Udp recv err:" + ex.Message);
                 }
             }

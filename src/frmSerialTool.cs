@@ -318,6 +318,11 @@ namespace VelreNex
                     if (statusChangeHandler != null) statusChangeHandler();
                     btnOpenPort.Text = "关闭串口";
                 }
+                else
+                {
+                    // The handler goes again, so the next open adds it only once.
+                    exSerialPort.SerialPortReceived -= SerialFormReceived;
+                }
             }
             else
             {                //如果BackgroundWorker正忙，则取消发送

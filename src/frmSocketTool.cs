@@ -527,8 +527,8 @@ namespace VelreNex
 		}
 
 		/// <summary>
-		/// Stops the server and its clients, or disconnects the client, before closing the form.
-		/// UDP sockets are not released here.
+		/// Stops the server and its clients, disconnects the client, or releases the UDP port, and
+		/// ends a continuous send, before closing the form.
 		/// </summary>
 		public override void DisposeTool()
 		{
@@ -545,6 +545,13 @@ namespace VelreNex
 				exTcpClient.Disconnect();
 			}
 
+			// bound udp
+			if ( exUdp != null && exUdp.IsBind )
+			{
+				UnbindIPEndPoint();
+			}
+
+			isAutoSend = false;
 			this.Close();
 		}
 
@@ -921,6 +928,10 @@ namespace VelreNex
 
 		private void bgwSocketCommunicationRunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
 		{
+			if ( e.Error != null )
+			{
+				MessageBox.Show( e.Error.Message );
+			}
 			rtfSocketSend.Focus();
 		}
 		#endregion
@@ -1278,11 +1289,11 @@ namespace VelreNex
 
 					// Items were added as EndPoint objects, so IndexOf relies on EndPoint equality
 					// with the closing session's peer, kept in Endpoint (a reset socket has no
-					// RemoteEndPoint under Mono). Auto-send stops only when the first entry is removed.
+					// RemoteEndPoint under Mono). Auto-send stops when the session it sends to closes.
 					int i = cboTarget.Items.IndexOf( e.Client.Endpoint );
 					if ( i >= 0 )
 					{
-						if ( i == 0 && isAutoSend )
+						if ( e.Client == exSession && isAutoSend )
 						{
 							isAutoSend = false;
 						}

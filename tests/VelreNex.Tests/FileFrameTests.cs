@@ -43,5 +43,49 @@ namespace VelreNex.Tests
 				client.Disconnect();
 			});
 		}
+
+		[Fact]
+		public void AFileOf16MiBOrMoreHeldOpenForReadingIsPackedAndSavedWhole()
+		{
+			Ui.Run(() =>
+			{
+				string dir = Path.Combine(Path.GetTempPath(), "velrenex-frame");
+				Directory.CreateDirectory(dir);
+				string source = Path.Combine(dir, "big.bin");
+				byte[] content = Enumerable.Range(0, 16 * 1024 * 1024 + 3).Select(i => (byte)i).ToArray();
+				File.WriteAllBytes(source, content);
+				var coder = new ExCoder(ExCoder.EncodingMothod.UTF8);
+				byte[] frame;
+				using (new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.Read))
+					frame = coder.GetFileBytes(source);
+
+				Assert.NotNull(frame);
+				string copy = Path.Combine(dir, "big-copy.bin");
+				coder.SaveFile(copy, frame);
+				Assert.Equal(content.Length, new FileInfo(copy).Length);
+			});
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void TheClientIsNoLongerConnectedOnceTheServerLeaves(bool reset)
+		{
+			Ui.Run(() =>
+			{
+				var listener = new TcpListener(IPAddress.Loopback, reset ? 47151 : 47152);
+				listener.Start();
+				var client = new ExTcpClient(new ExCoder(ExCoder.EncodingMothod.UTF8), "");
+				client.Connect(IPAddress.Loopback, reset ? 47151 : 47152);
+				Socket server = listener.AcceptSocket();
+				listener.Stop();
+				Assert.True(Ui.WaitFor(() => client.IsConnected));
+				if (reset)
+					server.LingerState = new LingerOption(true, 0);
+				server.Close();
+
+				Assert.True(Ui.WaitFor(() => !client.IsConnected));
+			});
+		}
 	}
 }

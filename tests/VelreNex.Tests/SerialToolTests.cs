@@ -319,5 +319,36 @@ namespace VelreNex.Tests
 				Assert.Contains("接收数据:79 6F ", text);
 			});
 		}
+
+		[Fact]
+		public void HexWithALetterOutsideAsciiIsRefusedAndNothingIsSent()
+		{
+			Ui.Run(() =>
+			{
+				Open();
+				// 书 (U+4E66) has the low byte of 'f'.
+				Assert.Equal("输入的十六进制数错!", Ui.MessageOf(() => Send("41 书", true)));
+				Assert.Equal("", PtyPeer.Read(1, 300));
+			});
+		}
+
+		[Fact]
+		public void AFailedOpenThenAnOpenHandsEachPacketOnlyOnce()
+		{
+			Ui.Run(() =>
+			{
+				PtyPeer.Clear();
+				tool = new frmSerialTool("/dev/ttyUSB9", "115200", "None", "8", "1", "None");
+				tool.Show();
+				Assert.NotNull(Ui.MessageOf(() => Ui.Click(tool, "btnOpenPort")));
+				tool.PortName = PtyPeer.ToolEnd;
+				Ui.Click(tool, "btnOpenPort");
+				Check("chkReturn", true);
+
+				PtyPeer.Write("ping");
+				Assert.Equal("ping", PtyPeer.Read(4));
+				Assert.Equal("", PtyPeer.Read(1, 300));
+			});
+		}
 	}
 }

@@ -22,7 +22,7 @@ namespace VelreNex.Tests
 
 		public void Dispose()
 		{
-			Ui.Run(() => tool.DisposeTool());
+			Ui.Run(() => { if (tool != null && !tool.IsDisposed) tool.DisposeTool(); });
 		}
 
 		string Button { get { return Ui.Get<Button>(tool, "btnSocketConnect").Text; } }
@@ -329,6 +329,52 @@ namespace VelreNex.Tests
 				string text = System.IO.File.ReadAllText(log);
 				Assert.Contains("发送数据:01 02 ", text);
 				Assert.Contains("接收数据:0F ", text);
+				peer.Close();
+			});
+		}
+
+		[Fact]
+		public void ClosingAUdpToolReleasesItsPortAndEndsItsContinuousSend()
+		{
+			Ui.Run(() =>
+			{
+				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47135));
+				Open(ToolType.UDPClient, 47135);
+				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47134;
+				Ui.Click(tool, "btnSocketConnect");
+				Check("chkSocketAuto", true);
+				Ui.Get<NumericUpDown>(tool, "numSocketDelay").Value = 20;
+				Send("ab", false);
+				Assert.True(Ui.WaitFor(() => peer.Available > 0));
+
+				tool.DisposeTool();
+				Ui.WaitFor(() => false, 100);
+				var from = new IPEndPoint(IPAddress.Any, 0);
+				while (peer.Available > 0)
+					peer.Receive(ref from);
+				Ui.WaitFor(() => false, 200);
+				Assert.Equal(0, peer.Available);
+				new UdpClient(new IPEndPoint(IPAddress.Any, 47134)).Close();
+				peer.Close();
+			});
+		}
+
+		[Fact]
+		public void UdpKeepsReceivingAfterAReceiveHandlerFails()
+		{
+			Ui.Run(() =>
+			{
+				var udp = new ExUdp();
+				int calls = 0;
+				udp.OnReceived += (sender, e) => { if (++calls == 1) throw new InvalidOperationException("handler"); };
+				udp.UdpBindIpEndPoint(IPAddress.Loopback, 47136);
+				var peer = new UdpClient();
+				var to = new IPEndPoint(IPAddress.Loopback, 47136);
+
+				Assert.Equal("Udp recv err:handler", Ui.MessageOf(() => peer.Send(new byte[] { 1 }, 1, to)));
+				peer.Send(new byte[] { 2 }, 1, to);
+				Assert.True(Ui.WaitFor(() => calls == 2));
+				udp.UdpDispose();
 				peer.Close();
 			});
 		}
