@@ -1507,7 +1507,11 @@ namespace VelreNex
 			// In UDP modes numMaxSocket holds the local port to bind, not a client limit;
 			// cboProtocol sets it to 2048 by default.
 			exUdp.UdpBindIpEndPoint( IPAddress.Any, (int)numMaxSocket.Value );
-			exUdp.OnReceived += new NetEvent( UdpClientOnReceived );
+			// A failed bind keeps the same ExUdp for the next try, so only a bound one gets the handler.
+			if ( exUdp.IsBind )
+			{
+				exUdp.OnReceived += new NetEvent( UdpClientOnReceived );
+			}
 		}
 		
 		void UnbindIPEndPoint()

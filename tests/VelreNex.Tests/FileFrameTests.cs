@@ -62,7 +62,7 @@ namespace VelreNex.Tests
 				Assert.NotNull(frame);
 				string copy = Path.Combine(dir, "big-copy.bin");
 				coder.SaveFile(copy, frame);
-				Assert.Equal(content.Length, new FileInfo(copy).Length);
+				Assert.True(content.SequenceEqual(File.ReadAllBytes(copy)));
 			});
 		}
 

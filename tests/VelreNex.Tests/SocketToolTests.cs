@@ -289,6 +289,34 @@ namespace VelreNex.Tests
 		}
 
 		[Fact]
+		public void AUdpBindThatFailedOnceThenWorksHandsEachDatagramOnce()
+		{
+			Ui.Run(() =>
+			{
+				var taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+				taken.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+				taken.Bind(new IPEndPoint(IPAddress.Any, 47137));
+				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47139));
+				Open(ToolType.UDPClient, 47139);
+				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47137;
+				Assert.NotNull(Ui.MessageOf(() => Ui.Click(tool, "btnSocketConnect")));
+				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47138;
+				Ui.Click(tool, "btnSocketConnect");
+				Assert.Equal("释放端口", Button);
+
+				Check("chkSocketReturn", true);
+				peer.Send(new byte[] { 1 }, 1, new IPEndPoint(IPAddress.Loopback, 47138));
+				Assert.True(Ui.WaitFor(() => peer.Available > 0));
+				Ui.WaitFor(() => false, 200);
+				var from = new IPEndPoint(IPAddress.Any, 0);
+				peer.Receive(ref from);
+				Assert.Equal(0, peer.Available);
+				taken.Close();
+				peer.Close();
+			});
+		}
+
+		[Fact]
 		public void UdpServerSendsToTheBroadcastAddress()
 		{
 			Ui.Run(() =>
