@@ -259,16 +259,33 @@ namespace VelreNex.Tests
 			});
 		}
 
+		void Bind(ToolType type, int port, int localPort)
+		{
+			Open(type, port);
+			Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = localPort;
+			Ui.Click(tool, "btnSocketConnect");
+			Assert.Equal("释放端口", Button);
+		}
+
+		/// <summary>
+		/// Binds the port with address reuse off. Mono turns it on, and UDP sockets that all have it
+		/// may share a port, so only such a bind shows whether the port is taken.
+		/// </summary>
+		static Socket BindWithoutReuse(int port)
+		{
+			var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+			socket.Bind(new IPEndPoint(IPAddress.Any, port));
+			return socket;
+		}
+
 		[Fact]
 		public void UdpClientBindsSendsReceivesEchoesAndReleases()
 		{
 			Ui.Run(() =>
 			{
 				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47131));
-				Open(ToolType.UDPClient, 47131);
-				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47130;
-				Ui.Click(tool, "btnSocketConnect");
-				Assert.Equal("释放端口", Button);
+				Bind(ToolType.UDPClient, 47131, 47130);
 
 				Send("hi", false);
 				Assert.True(Ui.WaitFor(() => peer.Available > 0));
@@ -293,9 +310,7 @@ namespace VelreNex.Tests
 		{
 			Ui.Run(() =>
 			{
-				var taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-				taken.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
-				taken.Bind(new IPEndPoint(IPAddress.Any, 47137));
+				Socket taken = BindWithoutReuse(47137);
 				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47139));
 				Open(ToolType.UDPClient, 47139);
 				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47137;
@@ -322,9 +337,7 @@ namespace VelreNex.Tests
 			Ui.Run(() =>
 			{
 				var listener = new UdpClient(new IPEndPoint(IPAddress.Any, 47141));
-				Open(ToolType.UDPServer, 47141);
-				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47140;
-				Ui.Click(tool, "btnSocketConnect");
+				Bind(ToolType.UDPServer, 47141, 47140);
 
 				Send("ff 01", true);
 				Assert.True(Ui.WaitFor(() => listener.Available > 0));
@@ -345,9 +358,7 @@ namespace VelreNex.Tests
 				string log = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "UDPClient_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
 				System.IO.File.Delete(log);
 				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47133));
-				Open(ToolType.UDPClient, 47133);
-				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47132;
-				Ui.Click(tool, "btnSocketConnect");
+				Bind(ToolType.UDPClient, 47133, 47132);
 				Check("chkRecordLog", true);
 
 				Send("0102", true);
@@ -367,9 +378,7 @@ namespace VelreNex.Tests
 			Ui.Run(() =>
 			{
 				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47135));
-				Open(ToolType.UDPClient, 47135);
-				Ui.Get<NumericUpDown>(tool, "numMaxSocket").Value = 47134;
-				Ui.Click(tool, "btnSocketConnect");
+				Bind(ToolType.UDPClient, 47135, 47134);
 				Check("chkSocketAuto", true);
 				Ui.Get<NumericUpDown>(tool, "numSocketDelay").Value = 20;
 				Send("ab", false);
@@ -382,7 +391,7 @@ namespace VelreNex.Tests
 					peer.Receive(ref from);
 				Ui.WaitFor(() => false, 200);
 				Assert.Equal(0, peer.Available);
-				new UdpClient(new IPEndPoint(IPAddress.Any, 47134)).Close();
+				BindWithoutReuse(47134).Close();
 				peer.Close();
 			});
 		}
