@@ -93,7 +93,12 @@ namespace VelreNex
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                // A send still completing when UdpDispose closes the socket ends with a disposed
+                // error; like the receive, it is not reported.
+                if (!(ex is ObjectDisposedException))
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
         /// <summary>

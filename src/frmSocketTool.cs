@@ -527,11 +527,13 @@ namespace VelreNex
 		}
 
 		/// <summary>
-		/// Stops the server and its clients, disconnects the client, or releases the UDP port, and
-		/// ends a continuous send, before closing the form.
+		/// Ends a continuous send, then stops the server and its clients, disconnects the client, or
+		/// releases the UDP port, before closing the form.
 		/// </summary>
 		public override void DisposeTool()
 		{
+			isAutoSend = false;
+
 			// server listen
 			if ( exTcpServer != null && exTcpServer.IsListened )
 			{
@@ -551,7 +553,6 @@ namespace VelreNex
 				UnbindIPEndPoint();
 			}
 
-			isAutoSend = false;
 			this.Close();
 		}
 

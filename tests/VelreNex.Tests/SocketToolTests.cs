@@ -380,7 +380,7 @@ namespace VelreNex.Tests
 				var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 47135));
 				Bind(ToolType.UDPClient, 47135, 47134);
 				Check("chkSocketAuto", true);
-				Ui.Get<NumericUpDown>(tool, "numSocketDelay").Value = 20;
+				Ui.Get<NumericUpDown>(tool, "numSocketDelay").Value = 1;
 				Send("ab", false);
 				Assert.True(Ui.WaitFor(() => peer.Available > 0));
 
