@@ -40,7 +40,7 @@ namespace VelreNex
 		private System.Windows.Forms.Button btnClearRData;
 		private System.Windows.Forms.CheckBox chkRecordLog;
 		private System.ComponentModel.IContainer components = null;
-		private StatusChangeHandler u;
+		private StatusChangeHandler statusChangeHandler;
 		private ToolType toolType;
 		private byte[] SendBuffer;
 		private int SentCount;
@@ -493,20 +493,21 @@ namespace VelreNex
 		#region	Define UnderlyingToolEvent
 
 		/// <summary>
-		/// Explicit accessors store handlers in u, which the form invokes directly whenever the
-		/// connection state changes. Synchronized locks the instance during add and remove.
+		/// Explicit accessors store handlers in statusChangeHandler, which the form invokes directly
+		/// whenever the connection state changes. Synchronized locks the instance during add and
+		/// remove.
 		/// </summary>
 		public override event StatusChangeHandler StatusChange
 		{
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				u = (StatusChangeHandler)Delegate.Combine(u, value);
+				statusChangeHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				u = (StatusChangeHandler)Delegate.Remove(u, value);
+				statusChangeHandler -= value;
 			}
 		}
 		#endregion
@@ -609,7 +610,7 @@ namespace VelreNex
 						lblPort.Text = "本地端口:" + s[1];
 					}
 					
-					if ( u != null ) u();
+					if ( statusChangeHandler != null ) statusChangeHandler();
 					lblStatusInfo.Text = ">>>>>>已连接到服务器!";
 				}
 			}
@@ -620,7 +621,7 @@ namespace VelreNex
 				isAutoSend = false;
 				if ( !exTcpClient.IsConnected )
 				{
-					if ( u != null ) u();
+					if ( statusChangeHandler != null ) statusChangeHandler();
 					btnSocketConnect.Text = "开始连接";
 					lblStatusInfo.Text = ">>>>>>已断开连接...";
 				}
@@ -652,7 +653,7 @@ namespace VelreNex
 				{
 					btnSocketConnect.Text = "停止侦听";
 					lblStatusInfo.Text = ">>>>>>服务器监听中...";
-					if ( u != null ) u();
+					if ( statusChangeHandler != null ) statusChangeHandler();
 				}
 			}
 			else if ( btnSocketConnect.Text == "停止侦听" )
@@ -667,7 +668,7 @@ namespace VelreNex
 					cboTarget.Text = "";
 					btnSocketConnect.Text = "开始侦听";
 					lblStatusInfo.Text = ">>>>>>已停止侦听...";
-					if ( u != null ) u();
+					if ( statusChangeHandler != null ) statusChangeHandler();
 				}
 			}
 			else if ( btnSocketConnect.Text == "绑定端口" )
@@ -1182,7 +1183,7 @@ namespace VelreNex
 					isServerDisconnected = true;
 					exTcpClient.Disconnect();
 					btnSocketConnect.Text = "开始连接";
-					if ( u != null ) u();
+					if ( statusChangeHandler != null ) statusChangeHandler();
 					
 					lblStatusInfo.Text = ">>>>>>Ready...";
 				}
@@ -1271,8 +1272,8 @@ namespace VelreNex
 		{
 			if ( this.InvokeRequired )
 			{
-				NetEvent Client = new NetEvent( TcpServerOnClientClose );
-				this.Invoke( Client, new object[] { sender, e } );
+				NetEvent netEvent = new NetEvent( TcpServerOnClientClose );
+				this.Invoke( netEvent, new object[] { sender, e } );
 			}
 			else
 			{
