@@ -125,7 +125,7 @@ namespace VelreNex
             // string is left empty.
             while (StringInput.Length > 0)
             {
-                tmpString = Convert.ToString(Convert.ToUInt32(StringInput.Substring(0, 1).ToString()));
+                tmpString = Convert.ToString(Convert.ToUInt32(StringInput.Substring(0, 1)));
                 StringInput = StringInput.Substring(1, StringInput.Length - 1);
                 str += tmpString;
             }

@@ -160,7 +160,7 @@ namespace VelreNex
                     // Receive-all needs the socket bound to an explicit local interface, so Bind
                     // must come before IOControl.
                     m_Monitor.Bind(new IPEndPoint(IP, 0));
-                    m_Monitor.IOControl(SIO_RCVALL, BitConverter.GetBytes((int)1), null);
+                    m_Monitor.IOControl(SIO_RCVALL, BitConverter.GetBytes(1), null);
                     m_Monitor.BeginReceive(m_Buffer, 0, m_Buffer.Length,
                         SocketFlags.None, new AsyncCallback(OnPacketReceived), null);
                 }

@@ -117,7 +117,7 @@ namespace VelreNex
                 isBind = true;
                 // The local endpoint only gives ReceiveFrom an IPv4-typed endpoint; every
                 // completed receive replaces it with the sender.
-                RemoteEndpoint = (EndPoint)ipep;//监听终结点
+                RemoteEndpoint = ipep;//监听终结点
                 //开始异步接收数据
                 UdpClientSocket.BeginReceiveFrom(bysReceiveBuffer, 0, bysReceiveBuffer.Length, SocketFlags.None, ref RemoteEndpoint, new AsyncCallback(OnDataReceived), UdpClientSocket);
             }

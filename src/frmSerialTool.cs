@@ -223,7 +223,7 @@ namespace VelreNex
                 this.exSerialPort.WritePort(SendBuffer, 0, SendBuffer.Length);
 
                 //记录发送数据字节数
-                this.SentDataCount += (long)SendBuffer.Length;
+                this.SentDataCount += SendBuffer.Length;
                 this.SentCount++;
 
                 // SentCount is passed as the progress value. The "txtSentCount" tag tells the
@@ -598,7 +598,7 @@ namespace VelreNex
             string strData = "";
 
             //记录接收数据统计
-            this.ReceivedDataCount += (long)receivedBytes;
+            this.ReceivedDataCount += receivedBytes;
             this.ReceivedCount++;
 
             ReportCount("txtReceiveCount");
@@ -669,7 +669,7 @@ namespace VelreNex
                                 // The echo sends the raw received bytes, not the displayed text,
                                 // and counts them as sent.
                                 this.exSerialPort.WritePort(receivedBuffer, 0, receivedBytes);
-                                this.SentDataCount += (long)receivedBytes;
+                                this.SentDataCount += receivedBytes;
                                 this.SentCount++;
                                 ReportCount("txtSentCount");
                             }
@@ -693,7 +693,7 @@ namespace VelreNex
                         AppendText((strData), Color.Gray);
                         // Outside async mode, every non-blank packet is echoed when echo is on.
                         this.exSerialPort.WritePort(receivedBuffer, 0, receivedBytes);
-                        this.SentDataCount += (long)receivedBytes;
+                        this.SentDataCount += receivedBytes;
                         this.SentCount++;
                         ReportCount("txtSentCount");
                     }
